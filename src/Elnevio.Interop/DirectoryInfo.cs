@@ -137,13 +137,15 @@ namespace FileSystemUtilities
 
         private FileSystemItem ConvertToFileSystemItem(string path, FindData info, ListingType listing)
         {
+            long size = ((long)info.nFileSizeHigh << 32) + info.nFileSizeLow;
+
             if (listing == ListingType.Short)
             {
                 return new FileSystemItem(
                     Path.GetFileName(path),
-                    Path.GetDirectoryName(path),
-                    true,
-                    0);
+                    path,
+                    !IsFileFromMetaData(info),
+                    size);
             }
 
             DateTime lastWriteTime = GetDateTimeFromFileTime(info.ftLastWriteTime);
@@ -152,9 +154,9 @@ namespace FileSystemUtilities
 
             return new FileSystemItem(
                 Path.GetFileName(path),
-                Path.GetDirectoryName(path),
-                true,
-                0,
+                path,
+                !IsFileFromMetaData(info),
+                size,
                 lastWriteTime,
                 creationTime,
                 lastAccessTime,
@@ -263,7 +265,7 @@ namespace FileSystemUtilities
             if (searchOption == SearchOption.AllDirectories)
             {
                 IEnumerable<IFileSystemItem> directories = GetDirectories(path, "*.*", ListingType.Short);
-                IEnumerable<IFileSystemItem> files = directories.SelectMany(d => GetFiles(Path.Combine(d.FullPath, d.Name), pattern, searchOption, ListingType.Short));
+                IEnumerable<IFileSystemItem> files = directories.SelectMany(d => GetFiles(d.FullPath, pattern, searchOption, ListingType.Short));
                 foreach (IFileSystemItem info in files)
                     collection.Add(info);
             }

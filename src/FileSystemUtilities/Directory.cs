@@ -199,7 +199,7 @@ namespace FileSystemUtilities
 
                 foreach (IFileSystemItem directoryInfo in dir.GetDirectories(extendedLengthPath, "*.*", ListingType.Short))
                 {
-                    bool r = Delete(Path.Combine(directoryInfo.FullPath, directoryInfo.Name), true);
+                    bool r = Delete(directoryInfo.FullPath, true);
                 }
             }
 
