@@ -49,7 +49,7 @@ namespace FileSystemUtilities
                 var collection = new Collection<IFileSystemItem>();
                 var isShowHidden = IsShowHiddenFilesInExplorer();
 
-                using (IEnumerator<FileInfo> enumerator = GetFilesCore(directoryPath, searchPattern).GetEnumerator())
+                using (IEnumerator<FileInfo> enumerator = GetFilesCore(directoryPath, searchPattern, searchOption).GetEnumerator())
                 {
                     while (enumerator.MoveNext())
                     {
@@ -305,10 +305,10 @@ namespace FileSystemUtilities
             return collection;
         }
 
-        private IEnumerable<FileInfo> GetFilesCore(string directoryPath, string searchPattern)
+        private IEnumerable<FileInfo> GetFilesCore(string directoryPath, string searchPattern, SearchOption searchOption)
         {
             System.IO.DirectoryInfo info = new System.IO.DirectoryInfo(directoryPath);
-            FileInfo[] files = info.GetFiles(searchPattern);
+            FileInfo[] files = info.GetFiles(searchPattern, searchOption);
             return files.Where<FileInfo>(o => (o.Attributes & FileAttributes.System) != FileAttributes.System);
         }
 
