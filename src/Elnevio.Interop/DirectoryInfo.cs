@@ -321,7 +321,7 @@ namespace FileSystemUtilities
 
         private DateTime GetDateTimeFromFileTime(FileTime fileTime)
         {
-            return DateTime.FromFileTimeUtc(((long)fileTime.dwHighDateTime << 32) + fileTime.dwLowDateTime);
+            return DateTime.FromFileTime(((long)fileTime.dwHighDateTime << 32) + fileTime.dwLowDateTime);
         }
 
         private bool IsFileFromMetaData(FindData data)

@@ -55,7 +55,9 @@ namespace FileSystemUtilities.Tests
             Assert.Equal(System.IO.File.GetLastWriteTime(file), File.GetModifiedTime(file));
 
             Assert.Equal(5, File.GetLength(deepFolder + "/file.txt"));
-            Assert.Equal(DeepFileModified, File.GetModifiedTime(deepFolder + "/file.txt"));
+            var deepModified = File.GetModifiedTime(deepFolder + "/file.txt");
+            Assert.Equal(DeepFileModified.ToLocalTime(), deepModified);
+            Assert.Equal(DateTimeKind.Local, deepModified.Kind);
 
             Assert.Equal(0, File.GetLength(System.IO.Path.Combine(Root, "missing.txt")));
         }

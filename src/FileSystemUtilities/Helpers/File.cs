@@ -206,7 +206,7 @@ namespace FileSystemUtilities
                     return DateTime.MinValue;
                 }
                 FileTime ftLastWriteTime = findData.ftLastWriteTime;
-                return DateTime.FromFileTimeUtc((((long) ftLastWriteTime.dwHighDateTime) << 0x20) + ftLastWriteTime.dwLowDateTime);
+                return DateTime.FromFileTime((((long) ftLastWriteTime.dwHighDateTime) << 0x20) + ftLastWriteTime.dwLowDateTime);
             }
             finally
             {
