@@ -216,7 +216,7 @@ namespace FileSystemUtilities
 
         private static bool IsErrorFileNotFoundForLongPath(IntPtr handle)
         {
-            return (handle.ToInt32() == 2);
+            return (handle.ToInt64() == 2);
         }
 
         private static string GetFileSystemErrorDescription(string result)
