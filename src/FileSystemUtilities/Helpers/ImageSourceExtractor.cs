@@ -62,7 +62,7 @@ namespace FileSystemUtilities
                 }
             }
 
-            var icon = IconExtractor.Instance.GetIconForExtension(@extension, IconSize.Small, true);
+            var icon = IconExtractor.Instance.GetIconForExtension(@extension, IconSize.Small, false);
             var imageSource = ToImageSource(icon);
             imageSource.Freeze();
 
