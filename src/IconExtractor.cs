@@ -68,21 +68,21 @@ namespace FileSystemUtilities
         throw new ArgumentNullException();
       }
 
-      var icon = ShellInterop.IconNative.ExctractIcon(folderPath, iconSize, true);
+      var icon = ShellInterop.IconNative.ExtractIcon(folderPath, iconSize, true);
 
       return icon;      
     }
 
     public Icon GetFolderIcon(IntPtr pszPath, IconSize iconSize)
     {
-      var icon = ShellInterop.IconNative.ExctractIcon(pszPath, iconSize);
+      var icon = ShellInterop.IconNative.ExtractIcon(pszPath, iconSize);
 
       return icon;
     }
 
     public Icon GetSpecialFolderIcon(SpecialFolder sizeFolder, IconSize iconSize)
     {
-      var icon = ShellInterop.IconNative.ExctractIcon("x.x", (int)sizeFolder, (iconSize == IconSize.Small) ? false : true);
+      var icon = ShellInterop.IconNative.ExtractIcon("x.x", (int)sizeFolder, (iconSize == IconSize.Small) ? false : true);
 
       return icon;
     }

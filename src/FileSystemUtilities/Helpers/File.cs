@@ -110,7 +110,7 @@ namespace FileSystemUtilities
         private static string GetMoveFileUnhandledErrorDescription(string str, string str3, int lastError)
         {
             CultureInfo currentCulture = CultureInfo.CurrentCulture;
-            string format = Labels.ErrorMessages.BIDMNLAFOKJAEIGBBFILMDHPGDPHHPOGCIGK();
+            string format = Labels.ErrorMessages.MoveFileError();
             object[] args = new object[4];
             args[0] = lastError;
             args[1] = str;
@@ -189,7 +189,7 @@ namespace FileSystemUtilities
         private static string GetDeleteFileUnhandledErrorDescription(string str, int lastError)
         {
             CultureInfo currentCulture = CultureInfo.CurrentCulture;
-            string format = Labels.ErrorMessages.IELPKLIJMPEDJHJFBBGFIKBLKKKMLEHMJBNC();
+            string format = Labels.ErrorMessages.DeleteFileError();
             object[] args = new object[3];
             args[0] = lastError;
             args[1] = str;

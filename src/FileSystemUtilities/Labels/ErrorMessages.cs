@@ -36,13 +36,13 @@ namespace FileSystemUtilities.Labels
         }
 
         /// <summary>Moving a file. {0}: error code, {1}: existing path, {2}: new path, {3}: the system's description.</summary>
-        public static string BIDMNLAFOKJAEIGBBFILMDHPGDPHHPOGCIGK()
+        public static string MoveFileError()
         {
             return "Unable to move the file {1} to {2} (error {0}): {3}.";
         }
 
         /// <summary>Deleting a file. {0}: error code, {1}: path, {2}: the system's description.</summary>
-        public static string IELPKLIJMPEDJHJFBBGFIKBLKKKMLEHMJBNC()
+        public static string DeleteFileError()
         {
             return "Unable to delete the file {1} (error {0}): {2}.";
         }

@@ -22,13 +22,13 @@ namespace FileSystemUtilities.ShellInterop
         /// </summary>
         internal static Icon ExtractIcon(string extension, IconSize iconSize)
         {
-            return ExctractIcon(extension, (int)FileAttributeNormal, iconSize == IconSize.Large);
+            return ExtractIcon(extension, (int)FileAttributeNormal, iconSize == IconSize.Large);
         }
 
         /// <summary>
         /// The icon of an existing file or folder.
         /// </summary>
-        internal static Icon ExctractIcon(string path, IconSize iconSize, bool isDirectory)
+        internal static Icon ExtractIcon(string path, IconSize iconSize, bool isDirectory)
         {
             var shellFileInfo = default(ShellInfo.ShellFileInfo);
             ShellInfo.SHGetFileInfo(path, isDirectory ? FileAttributeDirectory : FileAttributeNormal, ref shellFileInfo,
@@ -40,7 +40,7 @@ namespace FileSystemUtilities.ShellInterop
         /// <summary>
         /// The icon of an existing folder, whose path <paramref name="pszPath"/> points to as a zero-terminated unicode string.
         /// </summary>
-        internal static Icon ExctractIcon(IntPtr pszPath, IconSize iconSize)
+        internal static Icon ExtractIcon(IntPtr pszPath, IconSize iconSize)
         {
             var shellFileInfo = default(ShellInfo.ShellFileInfo);
             ShellInfo.SHGetFileInfo(pszPath, FileAttributeDirectory, ref shellFileInfo,
@@ -52,7 +52,7 @@ namespace FileSystemUtilities.ShellInterop
         /// <summary>
         /// The icon of a file or folder with that name and those attributes, that need not exist.
         /// </summary>
-        internal static Icon ExctractIcon(string fileName, int attributes, bool large)
+        internal static Icon ExtractIcon(string fileName, int attributes, bool large)
         {
             var shellFileInfo = default(ShellInfo.ShellFileInfo);
             ShellInfo.SHGetFileInfo(fileName, (uint)attributes, ref shellFileInfo,
