@@ -61,7 +61,7 @@ namespace FileSystemUtilities
       set 
       { 
         fullPath = value;
-        Folder(fullPath);
+        SetFolderPath(fullPath);
       }
     }
 
@@ -275,7 +275,7 @@ namespace FileSystemUtilities
       FullPath = path;
     }
 
-    private void Folder(string fullPath)
+    private void SetFolderPath(string fullPath)
     {
       FolderPath = Path.GetDirectoryName(fullPath);
     }

@@ -80,9 +80,9 @@ namespace FileSystemUtilities
       return icon;
     }
 
-    public Icon GetSpecialFolderIcon(SpecialFolder sizeFolder, IconSize iconSize)
+    public Icon GetSpecialFolderIcon(SpecialFolder specialFolder, IconSize iconSize)
     {
-      var icon = ShellInterop.IconNative.ExtractIcon("x.x", (int)sizeFolder, (iconSize == IconSize.Small) ? false : true);
+      var icon = ShellInterop.IconNative.ExtractIcon("x.x", (int)specialFolder, (iconSize == IconSize.Small) ? false : true);
 
       return icon;
     }

@@ -141,7 +141,7 @@ namespace FileSystemUtilities
                 return true;
 
             int errorCode = Marshal.GetLastWin32Error();
-            throw new Win32Exception(errorCode, GetRenameErrorMessage(extendedLengthPathPrefix, errorCode));
+            throw new Win32Exception(errorCode, GetCreateErrorMessage(extendedLengthPathPrefix, errorCode));
         }
 
         /// <summary>
@@ -217,21 +217,21 @@ namespace FileSystemUtilities
             }
         }
 
-        private static string NormalizeTrimTillDot(string path)
+        private static string NormalizeTrimTillDot(string message)
         {
-            if (string.IsNullOrEmpty(path))
+            if (string.IsNullOrEmpty(message))
                 return "''";
 
-            path = path.Trim();
-            path = path.TrimEnd('.');
+            message = message.Trim();
+            message = message.TrimEnd('.');
 
-            return string.Format("'{0}'", path);
+            return string.Format("'{0}'", message);
         }
 
-        private static string GetRenameErrorMessage(string fromPath, int errorCode)
+        private static string GetCreateErrorMessage(string path, int errorCode)
         {
             CultureInfo current = CultureInfo.CurrentCulture;
-            string str2 = string.Format(current, Labels.ErrorMessages.CreateDirectoryError(), new object[] { errorCode, fromPath, NormalizeTrimTillDot(new Win32Exception(errorCode).Message) });
+            string str2 = string.Format(current, Labels.ErrorMessages.CreateDirectoryError(), new object[] { errorCode, path, NormalizeTrimTillDot(new Win32Exception(errorCode).Message) });
             return str2;
         }
 

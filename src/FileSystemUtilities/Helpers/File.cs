@@ -28,12 +28,12 @@ namespace FileSystemUtilities
 
         public static bool Exists(string path)
         {
-            string str = path;
+            string uncPath = path;
             if (Path.IsPathTooLong(path))
             {
-                str = Path.ConvertLongPathToUncPath(path);
+                uncPath = Path.ConvertLongPathToUncPath(path);
             }
-            uint fileAttributes = FileNativeApi.GetFileAttributes(str);
+            uint fileAttributes = FileNativeApi.GetFileAttributes(uncPath);
             if (EqualsInvalidFileAttributes(fileAttributes))
             {
                 return false;
@@ -43,22 +43,22 @@ namespace FileSystemUtilities
 
         public static bool Move(string existingPath, string newPath)
         {
-            string str = existingPath;
-            string str2 = newPath;
+            string existingUncPath = existingPath;
+            string newUncPath = newPath;
             if (Path.IsPathTooLong(existingPath))
             {
-                str = Path.ConvertLongPathToUncPath(existingPath);
+                existingUncPath = Path.ConvertLongPathToUncPath(existingPath);
             }
             if (Path.IsPathTooLong(newPath))
             {
-                str2 = Path.ConvertLongPathToUncPath(newPath);
+                newUncPath = Path.ConvertLongPathToUncPath(newPath);
             }
-            if (FileNativeApi.MoveFile(str, str2))
+            if (FileNativeApi.MoveFile(existingUncPath, newUncPath))
             {
                 return true;
             }
             int lastWin32Error = Marshal.GetLastWin32Error();
-            throw new Win32Exception(lastWin32Error, GetMoveFileUnhandledErrorDescription(str, str2, lastWin32Error));
+            throw new Win32Exception(lastWin32Error, GetMoveFileUnhandledErrorDescription(existingUncPath, newUncPath, lastWin32Error));
         }
 
         public static bool Delete(string path)
@@ -107,26 +107,26 @@ namespace FileSystemUtilities
             return GetLengthForLongPath(path);
         }
 
-        private static string GetMoveFileUnhandledErrorDescription(string str, string str3, int lastError)
+        private static string GetMoveFileUnhandledErrorDescription(string existingPath, string newPath, int lastError)
         {
             CultureInfo currentCulture = CultureInfo.CurrentCulture;
             string format = Labels.ErrorMessages.MoveFileError();
             object[] args = new object[4];
             args[0] = lastError;
-            args[1] = str;
-            args[2] = str3;
+            args[1] = existingPath;
+            args[2] = newPath;
             args[3] = GetFileSystemErrorDescription(new Win32Exception(lastError).Message);
             return string.Format(currentCulture, format, args);
         }
 
         private static bool DeleteFileForLongPath(string path)
         {
-            string str = path;
+            string uncPath = path;
             if (Path.IsPathTooLong(path))
             {
-                str = Path.ConvertLongPathToUncPath(path);
+                uncPath = Path.ConvertLongPathToUncPath(path);
             }
-            if (FileNativeApi.DeleteFile(str))
+            if (FileNativeApi.DeleteFile(uncPath))
             {
                 return true;
             }
@@ -138,61 +138,61 @@ namespace FileSystemUtilities
                 case 0x20:
                     return false;
             }
-            throw new Win32Exception(lastWin32Error, GetDeleteFileUnhandledErrorDescription(str, lastWin32Error));
+            throw new Win32Exception(lastWin32Error, GetDeleteFileUnhandledErrorDescription(uncPath, lastWin32Error));
         }
 
         private static DateTime GetModifiedTimeForLongPath(string path)
         {
-            string str = path;
-            if (Path.IsPathTooLong(str))
+            string uncPath = path;
+            if (Path.IsPathTooLong(uncPath))
             {
-                str = Path.ConvertLongPathToUncPath(str);
+                uncPath = Path.ConvertLongPathToUncPath(uncPath);
             }
             char[] source = new char[1];
             source[0] = '\\';
-            FindData e;
-            IntPtr ptr = FileNativeApi.FindFirstFileEx(str.TrimEnd(source), out e);
-            if (ptr == InvalidHandle)
+            FindData findData;
+            IntPtr findHandle = FileNativeApi.FindFirstFileEx(uncPath.TrimEnd(source), out findData);
+            if (findHandle == InvalidHandle)
             {
                 return DateTime.MinValue;
             }
-            return GetFileTimeForLongPath(ptr, e);
+            return GetFileTimeForLongPath(findHandle, findData);
         }    
 
         private static long GetLengthForLongPath(string path)
         {
-            string str = Path.IsPathTooLong(path) ? Path.ConvertLongPathToUncPath(path) : path;
+            string uncPath = Path.IsPathTooLong(path) ? Path.ConvertLongPathToUncPath(path) : path;
             char[] source = new char[1];
             source[0] = '\\';
-            FindData m;
-            IntPtr ptr = FileNativeApi.FindFirstFileEx(str.TrimEnd(source), out m);
-            if (ptr == InvalidHandle)
+            FindData findData;
+            IntPtr findHandle = FileNativeApi.FindFirstFileEx(uncPath.TrimEnd(source), out findData);
+            if (findHandle == InvalidHandle)
             {
                 return 0L;
             }
             try
             {
-                if (IsErrorFileNotFoundForLongPath(ptr))
+                if (IsErrorFileNotFoundForLongPath(findHandle))
                 {
                     return 0L;
                 }
-                uint num2 = (uint) m.nFileSizeLow;
-                long num = (((long) ((uint) m.nFileSizeHigh)) << 0x20) + num2;
+                uint num2 = (uint) findData.nFileSizeLow;
+                long num = (((long) ((uint) findData.nFileSizeHigh)) << 0x20) + num2;
                 return num;
             }
             finally
             {
-                FileNativeApi.FindClose(ptr);
+                FileNativeApi.FindClose(findHandle);
             }
         }
 
-        private static string GetDeleteFileUnhandledErrorDescription(string str, int lastError)
+        private static string GetDeleteFileUnhandledErrorDescription(string path, int lastError)
         {
             CultureInfo currentCulture = CultureInfo.CurrentCulture;
             string format = Labels.ErrorMessages.DeleteFileError();
             object[] args = new object[3];
             args[0] = lastError;
-            args[1] = str;
+            args[1] = path;
             args[2] = GetFileSystemErrorDescription(new Win32Exception(lastError).Message);
             return string.Format(currentCulture, format, args);
         }
@@ -219,17 +219,17 @@ namespace FileSystemUtilities
             return (handle.ToInt64() == 2);
         }
 
-        private static string GetFileSystemErrorDescription(string result)
+        private static string GetFileSystemErrorDescription(string message)
         {
-            if (string.IsNullOrEmpty(result))
+            if (string.IsNullOrEmpty(message))
             {
                 return ResourceLookup.StringTable.ReadInternedString(38);
             }
-            string str = result.Trim();
+            string trimmed = message.Trim();
             char[] source = new char[1];
             source[0] = '.';
-            str = str.TrimEnd(source);
-            return string.Format(ResourceLookup.StringTable.ReadInternedString(41), str);
+            trimmed = trimmed.TrimEnd(source);
+            return string.Format(ResourceLookup.StringTable.ReadInternedString(41), trimmed);
         }
 
         private static bool EqualsInvalidFileAttributes(uint value)

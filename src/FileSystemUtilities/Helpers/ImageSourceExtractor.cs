@@ -52,23 +52,23 @@ namespace FileSystemUtilities
         /// <param name="extension">The file extension to extract the icon from.</param>
         /// <param name="useCachedImageSource">Indicates whether to return a cached <see cref="ImageSource"/> instance or not.</param>
         /// <returns></returns>
-        public ImageSource GetImageSourceForExtension(string @extension, bool useCachedImageSource)
+        public ImageSource GetImageSourceForExtension(string extension, bool useCachedImageSource)
         {
             if (useCachedImageSource)
             {
-                if (imageSourceCache.ContainsKey(@extension))
+                if (imageSourceCache.ContainsKey(extension))
                 {
-                    return imageSourceCache[@extension];
+                    return imageSourceCache[extension];
                 }
             }
 
-            var icon = IconExtractor.Instance.GetIconForExtension(@extension, IconSize.Small, false);
+            var icon = IconExtractor.Instance.GetIconForExtension(extension, IconSize.Small, false);
             var imageSource = ToImageSource(icon);
             imageSource.Freeze();
 
             if (useCachedImageSource)
             {
-                imageSourceCache.Add(@extension, imageSource);
+                imageSourceCache.Add(extension, imageSource);
             }
 
             if(icon != null)
