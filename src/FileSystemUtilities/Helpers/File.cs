@@ -8,11 +8,6 @@ namespace FileSystemUtilities
 {
     public static class File
     {
-        static File()
-        {
-            InvalidHandle = new IntPtr(-1);
-        }
-
         public static bool Rename(string fromPath, string toPath)
         {
             try
@@ -97,9 +92,7 @@ namespace FileSystemUtilities
             }
             try
             {
-                FileInfo info = new FileInfo(path);
-                long length = info.Length;
-                return length;
+                return new FileInfo(path).Length;
             }
             catch (PathTooLongException)
             {
@@ -111,12 +104,7 @@ namespace FileSystemUtilities
         {
             CultureInfo currentCulture = CultureInfo.CurrentCulture;
             string format = Labels.ErrorMessages.MoveFileError();
-            object[] args = new object[4];
-            args[0] = lastError;
-            args[1] = existingPath;
-            args[2] = newPath;
-            args[3] = GetFileSystemErrorDescription(new Win32Exception(lastError).Message);
-            return string.Format(currentCulture, format, args);
+            return string.Format(currentCulture, format, lastError, existingPath, newPath, GetFileSystemErrorDescription(new Win32Exception(lastError).Message));
         }
 
         private static bool DeleteFileForLongPath(string path)
@@ -148,10 +136,8 @@ namespace FileSystemUtilities
             {
                 uncPath = Path.ConvertLongPathToUncPath(uncPath);
             }
-            char[] source = new char[1];
-            source[0] = '\\';
             FindData findData;
-            IntPtr findHandle = FileNativeApi.FindFirstFileEx(uncPath.TrimEnd(source), out findData);
+            IntPtr findHandle = FileNativeApi.FindFirstFileEx(uncPath.TrimEnd('\\'), out findData);
             if (findHandle == InvalidHandle)
             {
                 return DateTime.MinValue;
@@ -162,10 +148,8 @@ namespace FileSystemUtilities
         private static long GetLengthForLongPath(string path)
         {
             string uncPath = Path.IsPathTooLong(path) ? Path.ConvertLongPathToUncPath(path) : path;
-            char[] source = new char[1];
-            source[0] = '\\';
             FindData findData;
-            IntPtr findHandle = FileNativeApi.FindFirstFileEx(uncPath.TrimEnd(source), out findData);
+            IntPtr findHandle = FileNativeApi.FindFirstFileEx(uncPath.TrimEnd('\\'), out findData);
             if (findHandle == InvalidHandle)
             {
                 return 0L;
@@ -176,9 +160,7 @@ namespace FileSystemUtilities
                 {
                     return 0L;
                 }
-                uint num2 = (uint) findData.nFileSizeLow;
-                long num = (((long) ((uint) findData.nFileSizeHigh)) << 0x20) + num2;
-                return num;
+                return ((long) findData.nFileSizeHigh << 32) + findData.nFileSizeLow;
             }
             finally
             {
@@ -190,11 +172,7 @@ namespace FileSystemUtilities
         {
             CultureInfo currentCulture = CultureInfo.CurrentCulture;
             string format = Labels.ErrorMessages.DeleteFileError();
-            object[] args = new object[3];
-            args[0] = lastError;
-            args[1] = path;
-            args[2] = GetFileSystemErrorDescription(new Win32Exception(lastError).Message);
-            return string.Format(currentCulture, format, args);
+            return string.Format(currentCulture, format, lastError, path, GetFileSystemErrorDescription(new Win32Exception(lastError).Message));
         }
 
         private static DateTime GetFileTimeForLongPath(IntPtr handle, FindData findData)
@@ -206,7 +184,7 @@ namespace FileSystemUtilities
                     return DateTime.MinValue;
                 }
                 FileTime ftLastWriteTime = findData.ftLastWriteTime;
-                return DateTime.FromFileTime((((long) ftLastWriteTime.dwHighDateTime) << 0x20) + ftLastWriteTime.dwLowDateTime);
+                return DateTime.FromFileTime(((long) ftLastWriteTime.dwHighDateTime << 32) + ftLastWriteTime.dwLowDateTime);
             }
             finally
             {
@@ -226,17 +204,15 @@ namespace FileSystemUtilities
                 return ResourceLookup.StringTable.ReadInternedString(38);
             }
             string trimmed = message.Trim();
-            char[] source = new char[1];
-            source[0] = '.';
-            trimmed = trimmed.TrimEnd(source);
+            trimmed = trimmed.TrimEnd('.');
             return string.Format(ResourceLookup.StringTable.ReadInternedString(41), trimmed);
         }
 
         private static bool EqualsInvalidFileAttributes(uint value)
         {
-            return ((value & uint.MaxValue) == uint.MaxValue);
+            return value == uint.MaxValue;
         }
 
-        private static readonly IntPtr InvalidHandle;
+        private static readonly IntPtr InvalidHandle = new IntPtr(-1);
     }
 }
