@@ -4,7 +4,6 @@ using System.IO;
 using System.Windows;
 using System.Windows.Media;
 using System.Runtime.InteropServices;
-using FileSystemUtilities;
 
 namespace FileSystemUtilities
 {

@@ -48,7 +48,7 @@ namespace FileSystemUtilities
 
             try
             {
-                System.IO.DirectoryInfo info = System.IO.Directory.CreateDirectory(directoryPath);
+                System.IO.Directory.CreateDirectory(directoryPath);
                 return true;
             }
             catch (PathTooLongException)
@@ -194,12 +194,12 @@ namespace FileSystemUtilities
 
                 foreach (IFileSystemItem info in dir.GetFiles(extendedLengthPath, "*.*", SearchOption.TopDirectoryOnly, ListingType.Short))
                 {
-                    bool r = File.Delete(info.FullPath);
+                    File.Delete(info.FullPath);
                 }
 
                 foreach (IFileSystemItem directoryInfo in dir.GetDirectories(extendedLengthPath, "*.*", ListingType.Short))
                 {
-                    bool r = Delete(directoryInfo.FullPath, true);
+                    Delete(directoryInfo.FullPath, true);
                 }
             }
 
@@ -231,22 +231,19 @@ namespace FileSystemUtilities
         private static string GetCreateErrorMessage(string path, int errorCode)
         {
             CultureInfo current = CultureInfo.CurrentCulture;
-            string str2 = string.Format(current, Labels.ErrorMessages.CreateDirectoryError(), new object[] { errorCode, path, NormalizeTrimTillDot(new Win32Exception(errorCode).Message) });
-            return str2;
+            return string.Format(current, Labels.ErrorMessages.CreateDirectoryError(), errorCode, path, NormalizeTrimTillDot(new Win32Exception(errorCode).Message));
         }
 
         private static string GetRenameErrorMessage(string fromPath, string toPath, int errorCode)
         {
             CultureInfo current = CultureInfo.CurrentCulture;
-            string str2 = string.Format(current, Labels.ErrorMessages.RenameDirectoryError(), new object[] { errorCode, fromPath, toPath, NormalizeTrimTillDot(new Win32Exception(errorCode).Message) });
-            return str2;
+            return string.Format(current, Labels.ErrorMessages.RenameDirectoryError(), errorCode, fromPath, toPath, NormalizeTrimTillDot(new Win32Exception(errorCode).Message));
         }
 
         private static string GetRecursiveDeleteMessage(string fromPath, int errorCode)
         {
             CultureInfo current = CultureInfo.CurrentCulture;
-            string str2 = string.Format(current, Labels.ErrorMessages.DeleteDirectoryError(), errorCode, fromPath, NormalizeTrimTillDot(new Win32Exception(errorCode).Message));
-            return str2;
+            return string.Format(current, Labels.ErrorMessages.DeleteDirectoryError(), errorCode, fromPath, NormalizeTrimTillDot(new Win32Exception(errorCode).Message));
         }
 
         #endregion

@@ -235,7 +235,7 @@ namespace FileSystemUtilities
                 }
                 finally
                 {
-                    bool closed = NativeKernelMethods.FindClose(findHandle);
+                    NativeKernelMethods.FindClose(findHandle);
                 }
             }
 
@@ -298,7 +298,7 @@ namespace FileSystemUtilities
                 }
                 finally
                 {
-                    bool closed = NativeKernelMethods.FindClose(findHandle);
+                    NativeKernelMethods.FindClose(findHandle);
                 }
             }
 

@@ -14,18 +14,13 @@ namespace FileSystemUtilities
     /// </summary>
     public sealed class ImageSourceExtractor
     {
-        private static readonly Lazy<ImageSourceExtractor> instance;
+        private static readonly Lazy<ImageSourceExtractor> instance = new Lazy<ImageSourceExtractor>(() => new ImageSourceExtractor());
         private readonly IDictionary<string, ImageSource> imageSourceCache;
         private static ImageSource folderImageSource;
 
         public ImageSourceExtractor()
         {
             imageSourceCache = new Dictionary<string, ImageSource>();
-        }
-
-        static ImageSourceExtractor()
-        {
-            instance = new Lazy<ImageSourceExtractor>(() => new ImageSourceExtractor());
         }
 
         /// <summary>
